@@ -1,7 +1,5 @@
 using DataAccessHandler;
-using RalvoRa.LogUtils;
 using RalvoRa.Models;
-using RalvoRa.RpToPayAPI;
 using Newtonsoft.Json;
 using System;
 using System.Collections.Generic;
@@ -126,7 +124,7 @@ namespace RalvoRa.DAO
         }
 
 
-        internal void Send_Update_OTP(string mobileNo, int CustomerId, string updatedBy,string mobileMake,string mobileModel,string fcmId,bool existingOTP)
+        internal void Send_Update_OTP(string mobileNo, int CustomerId, string updatedBy,string mobileMake = null,string mobileModel = null,string fcmId = null,bool existingOTP = false)
         {
             DBManager dbManager = new DBManager(DBConstants.ConnectionString);
 

@@ -6,7 +6,6 @@ using System.Net;
 using System.Net.Http;
 using System.Security.Claims;
 using System.Web.Http;
-using System.Web.Http.Cors;
 using System.Data;
 using System.Dynamic;
 

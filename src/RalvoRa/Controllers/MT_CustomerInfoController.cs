@@ -1,6 +1,5 @@
 using RalvoRa.DAO;
 using RalvoRa.Models;
-using RalvoRa.Services;
 using Newtonsoft.Json;
 using Newtonsoft.Json.Linq;
 using System;
@@ -17,7 +16,7 @@ using System.Web.Http;
 
 namespace RalvoRa.Controllers
 {
-    public class MT_CustomerInfoController : ApiController
+    public partial class MT_CustomerInfoController : ApiController
     {
         [HttpPost]
         [Route("api/customersignup")]

@@ -1,5 +1,4 @@
 using DataAccessHandler;
-using RalvoRa.Security;
 using Newtonsoft.Json;
 using System;
 using System.Collections;

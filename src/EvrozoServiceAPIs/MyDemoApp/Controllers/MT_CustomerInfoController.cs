@@ -10,7 +10,6 @@ using RalvoRa.Models;
 using System.Security.Claims;
 using Razorpay.Api;
 using Newtonsoft.Json;
-using Microsoft.Owin.Security;
 using System.Net.Http.Headers;
 
 namespace RalvoRa.Controllers

@@ -1,9 +1,6 @@
 using DataAccessHandler;
-using RalvoRa.Controllers.Filters;
 using RalvoRa.DAO;
 using RalvoRa.Models;
-using RalvoRa.Models.ChefApp;
-using RalvoRa.ServiceOperations;
 using System;
 using System.Collections.Generic;
 using System.Data;

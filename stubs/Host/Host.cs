@@ -46,6 +46,8 @@ namespace RalvoRa.Host
 
         public void Start(string url, string outside)
         {
+            // as ASP.NET's autoConfig raises maxconnection under IIS; some callers never close their responses
+            ServicePointManager.DefaultConnectionLimit = 1000;
             if (!string.IsNullOrEmpty(outside))
             {
                 Redirect redirect = new Redirect(outside.TrimEnd('/'));

@@ -29,3 +29,6 @@ INSERT INTO admin_portal_login (admin_portal_login_id, name, user_id, password, 
   (1006, 'Delivery User', '9000000006', 'dzAZ91cKFLSlihbyRyZ1K1MbKefF5UweA9lNVzXgZdg=', 7, 1),
   (1007, 'Sales User', '9000000007', 'OInJKCWXn6b3S+85CW0eig==', 8, 1),
   (1008, 'Finance User', '9000000008', 'VPkGu+3Ui96bcLNPgA1Utb+KTJkyY4ulkWoOjIzi1UU=', 9, 1);
+
+INSERT INTO activity_center (activity_center_id, name, address_1, city, pin_code, state, phone_1, short_name, kitchen_id) VALUES
+  (1, 'Greenwood High School', '8 HAL 2nd Stage', 'Bengaluru', '560038', 'Karnataka', '8040000000', 'GHS', 1);

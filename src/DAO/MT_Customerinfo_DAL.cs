@@ -815,6 +815,7 @@ namespace RalvoRa.DAO
                 List<IDbDataParameter> parameters = new List<IDbDataParameter>();
                 parameters.Add(dbManager.CreateParameter("@p_customer_address_info_id", objCustAddress.customer_address_info_id, DbType.Int32));
                 parameters.Add(dbManager.CreateParameter("@p_updated_by", objCustAddress.updated_by, DbType.String));
+                dbManager.Update(SpConstants.sp_update_deliver_here_address, CommandType.StoredProcedure, parameters.ToArray());
             }
             catch (Exception ex)
             {

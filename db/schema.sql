@@ -202,9 +202,9 @@ CREATE TABLE tax_charges_ds_mapping (
 
 CREATE TABLE customer_fav_menu (
   customer_fav_menu_id INT AUTO_INCREMENT PRIMARY KEY,
-  customer_id INT NOT NULL, menu_id INT NOT NULL,
+  customer_id INT NOT NULL, menu_kitchen_info_id INT NOT NULL,
   status TINYINT NOT NULL DEFAULT 1, updated_by VARCHAR(100),
-  UNIQUE KEY (customer_id, menu_id)
+  UNIQUE KEY (customer_id, menu_kitchen_info_id)
 );
 
 CREATE TABLE promo_code (
@@ -216,7 +216,8 @@ CREATE TABLE promo_code (
   valid_till DATE, status TINYINT NOT NULL DEFAULT 1
 );
 
--- a cart becomes a customer_order when it is paid; status 'open' or 'booked'
+-- a cart becomes a customer_order when it is paid; status 'open' or 'booked'.
+-- menu_summary_id in carts, orders and subscriptions is the menu_kitchen_info_id of the offer (v_store_menu).
 CREATE TABLE cart (
   cart_id INT AUTO_INCREMENT PRIMARY KEY,
   customer_id INT NOT NULL DEFAULT 0,
@@ -232,7 +233,7 @@ CREATE TABLE cart (
 
 CREATE TABLE cart_detail (
   cart_detail_id INT AUTO_INCREMENT PRIMARY KEY,
-  cart_id INT NOT NULL, menu_id INT NOT NULL, qty INT NOT NULL DEFAULT 1,
+  cart_id INT NOT NULL, menu_summary_id INT NOT NULL, qty INT NOT NULL DEFAULT 1,
   parent_cart_detail_id INT NOT NULL DEFAULT 0,
   created_on DATETIME
 );
@@ -259,7 +260,7 @@ CREATE TABLE customer_order (
 
 CREATE TABLE customer_order_detail (
   customer_order_detail_id INT AUTO_INCREMENT PRIMARY KEY,
-  customer_order_id INT NOT NULL, menu_id INT NOT NULL, qty INT NOT NULL,
+  customer_order_id INT NOT NULL, menu_summary_id INT NOT NULL, qty INT NOT NULL,
   final_cost DECIMAL(10,2) NOT NULL, final_cost_directpay DECIMAL(10,2) NOT NULL,
   is_add_on TINYINT NOT NULL DEFAULT 0, parent_detail_id INT NOT NULL DEFAULT 0,
   is_kot_dispatched TINYINT NOT NULL DEFAULT 0,
@@ -303,7 +304,7 @@ CREATE TABLE subscription_pattern (
 -- status 1 = in the subscription cart, is_active 1 = subscribed
 CREATE TABLE customer_subscription (
   csi_id INT AUTO_INCREMENT PRIMARY KEY,
-  customer_id INT NOT NULL, menu_id INT NOT NULL, qty INT NOT NULL DEFAULT 1,
+  customer_id INT NOT NULL, menu_summary_id INT NOT NULL, qty INT NOT NULL DEFAULT 1,
   delivery_address_id INT, subscription_pattern_id INT,
   w_monday TINYINT NOT NULL DEFAULT 0, w_tuesday TINYINT NOT NULL DEFAULT 0, w_wednesday TINYINT NOT NULL DEFAULT 0,
   w_thursday TINYINT NOT NULL DEFAULT 0, w_friday TINYINT NOT NULL DEFAULT 0, w_saturday TINYINT NOT NULL DEFAULT 0,
@@ -330,3 +331,21 @@ CREATE TABLE article (
   article_heading VARCHAR(255) NOT NULL, article_text TEXT, media_url VARCHAR(255),
   status TINYINT NOT NULL DEFAULT 1
 );
+
+-- The menus offered in each delivery store with their pricing: the client's menu_summary_id is the
+-- menu_kitchen_info_id of the offer, mid the menu_id.
+CREATE VIEW v_store_menu AS
+SELECT k.menu_kitchen_info_id AS menu_summary_id, k.ds_id, k.kitchen_status, k.days_available,
+       m.menu_id AS mid, m.menu_name, m.menu_description, m.is_add_on, m.mass_value, m.mass_unit,
+       m.menu_slogan_text, m.menu_detail_info, m.menu_caution_text,
+       s.menu_section_id, s.section_name, s.menu_section_img, s.display_order,
+       f.category_name, f.background_color,
+       p.menu_cost, p.menu_cost AS menu_cost_membership, p.mrp_cost, p.discount_value, p.discount_unit, p.mrp_after_discount,
+       p.mrp_after_discount AS final_cost, p.max_discount_amount, p.minimum_order_value,
+       CASE WHEN EXISTS (SELECT 1 FROM menu_addon_mapping a JOIN menu_kitchen_info ak ON ak.menu_id = a.add_on_menu_id AND ak.ds_id = k.ds_id
+                         WHERE a.menu_id = m.menu_id AND a.addon_status = 1) THEN 'yes' ELSE 'no' END AS has_add_on
+FROM menu_kitchen_info k
+JOIN menu_summary m ON m.menu_id = k.menu_id AND m.status = 1
+JOIN menu_section s ON s.menu_section_id = m.menu_section_id
+JOIN food_category f ON f.meal_category_id = m.meal_category_id
+JOIN menu_pricing p ON p.menu_kitchen_info_id = k.menu_kitchen_info_id;

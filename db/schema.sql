@@ -262,7 +262,7 @@ CREATE TABLE customer_order_detail (
   customer_order_detail_id INT AUTO_INCREMENT PRIMARY KEY,
   customer_order_id INT NOT NULL, menu_summary_id INT NOT NULL, qty INT NOT NULL,
   final_cost DECIMAL(10,2) NOT NULL, final_cost_directpay DECIMAL(10,2) NOT NULL,
-  is_add_on TINYINT NOT NULL DEFAULT 0, parent_detail_id INT NOT NULL DEFAULT 0,
+  is_add_on TINYINT NOT NULL DEFAULT 0, parent_detail_id INT NOT NULL DEFAULT 0, cart_detail_id INT,
   is_kot_dispatched TINYINT NOT NULL DEFAULT 0,
   status TINYINT NOT NULL DEFAULT 1
 );

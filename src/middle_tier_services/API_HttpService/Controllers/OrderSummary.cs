@@ -329,7 +329,7 @@ namespace RalvoRa.Controllers
                     mi.menu_final_cost = Math.Round(Double.Parse(dr["final_cost"].ToString()), 2, MidpointRounding.ToEven);
                 else
                 {
-                    is_directpay = true;
+                    om_info.is_directpay = true;
                     mi.menu_final_cost = Math.Round(Double.Parse(dr["final_cost_directpay"].ToString()), 2, MidpointRounding.ToEven);
                 }
                 mi.qty = Int32.Parse(dr["qty"].ToString());

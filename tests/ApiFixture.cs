@@ -19,11 +19,13 @@ namespace RalvoRa.Tests
         public const string Site = "http://127.0.0.1:8080/";
         public const string Outside = "http://127.0.0.1:9090/";
         private readonly Process outside, host;
+        public static string Root;
 
         public ApiFixture()
         {
             string root = AppDomain.CurrentDomain.BaseDirectory;
             while (!File.Exists(Path.Combine(root, "db", "load.sh"))) root = Path.GetDirectoryName(root);
+            Root = root;
             Run("bash", "db/load.sh", root).WaitForExit();
             outside = Run("mono", "stubs/Outside/bin/Debug/net48/Outside.exe --url " + Outside, root);
             host = Run("mono", "stubs/Host/bin/Debug/net48/Host.exe --site src --url " + Site + " --outside " + Outside.TrimEnd('/'), root);

@@ -84,3 +84,8 @@ INSERT INTO delivery_store (ds_id, ds_name, address_line1, city, pin_code, state
   (2, 'Koramangala Kitchen', '5 80 Feet Road', 'Bengaluru', '560034', 'Karnataka', 'closed');
 INSERT INTO menu_kitchen_info (menu_kitchen_info_id, menu_id, ds_id) VALUES (5, 2, 2);
 INSERT INTO menu_pricing (menu_kitchen_info_id, menu_cost, mrp_cost, mrp_after_discount) VALUES (5, 60, 70, 70);
+
+-- Delivery persons of store 1 (staff with the delivery role), besides the delivery login above
+INSERT INTO admin_portal_login (admin_portal_login_id, name, user_id, password, role_id, ds_id, phone_no) VALUES
+  (1101, 'Ravi Kumar', '9000000101', 'dzAZ91cKFLSlihbyRyZ1K1MbKefF5UweA9lNVzXgZdg=', 7, 1, '9000000101'),
+  (1102, 'Suresh Babu', '9000000102', 'dzAZ91cKFLSlihbyRyZ1K1MbKefF5UweA9lNVzXgZdg=', 7, 1, '9000000102');

@@ -95,7 +95,10 @@ namespace RalvoRa.Host
 
         public WebRequest Create(Uri uri)
         {
-            return WebRequest.CreateDefault(new Uri(target + uri.PathAndQuery));
+            WebRequest request = WebRequest.CreateDefault(new Uri(target + uri.PathAndQuery));
+            // .NET sends "Content-Length: 0" for a POST without a body, Mono sends no length at all
+            request.ContentLength = 0;
+            return request;
         }
     }
 

@@ -168,12 +168,19 @@ namespace RalvoRa.Outside
             {
                 status = 400; answer = Error(ex.Message);
             }
-            byte[] data = Encoding.UTF8.GetBytes(answer.ToString(Formatting.None));
-            context.Response.StatusCode = status;
-            context.Response.ContentType = "application/json";
-            context.Response.ContentLength64 = data.Length;
-            context.Response.OutputStream.Write(data, 0, data.Length);
-            context.Response.Close();
+            try
+            {
+                byte[] data = Encoding.UTF8.GetBytes(answer.ToString(Formatting.None));
+                context.Response.StatusCode = status;
+                context.Response.ContentType = "application/json";
+                context.Response.ContentLength64 = data.Length;
+                context.Response.OutputStream.Write(data, 0, data.Length);
+                context.Response.Close();
+            }
+            catch (Exception ex)
+            {
+                Console.Error.WriteLine(ex.Message);
+            }
         }
 
         private static JObject Error(string description)

@@ -134,7 +134,7 @@ namespace RalvoRa.Controllers
         [Route("api/test_token")]
         public JToken Test_token()
         {
-            string tokenEndpoint = "http://*:80/api/token";
+            string tokenEndpoint = WebConfigurationManager.AppSettings["oauth_url"] + "/api/token";
 
             var client = new HttpClient();
             var request = new Dictionary<string, string>

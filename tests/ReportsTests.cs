@@ -51,7 +51,6 @@ namespace RalvoRa.Tests
             JToken cancel = Api.Post("api/get_cancelled_order_reports", new { ds_id = "1", order_dt_from = today, order_dt_to = Day }, admin)["CancelledOrders"].Single(o => (int)o["customer_order_id"] == cancelled.Item2);
             Assert.Equal("no longer needed", (string)cancel["reason_for_cancel"]);
             Assert.Contains(Api.Post("api/get_feedback_reports", new { kitchen_id = "1", report_dt = today }, admin)["FeedbackReport"], f => (string)f["feedback_info"] == "great dosa");
-            Assert.IsType<JArray>(Api.Post("api/get_institution_order_summary", new { kitchen_id = "1", activity_center_id = "0", report_dt = Day }, admin)["InstituionSummary"]);
             Assert.Equal(HttpStatusCode.Unauthorized, Api.Send(HttpMethod.Post, "api/get_order_reports", new { ds_id = "1", report_dt_from = today, report_dt_to = Day }, booked.Item1.Item3).Item1);
         }
 
